@@ -1,0 +1,20 @@
+using UnityEngine;
+
+namespace Common
+{
+    /// <summary>
+    /// Marker component with no behaviour of its own.
+    /// </summary>
+    public class Obstacle : MonoBehaviour
+    {
+        // Use this for initialization
+        void Start()
+        {
+        }
+	
+        // Update is called once per frame
+        void Update()
+        {
+        }
+    }
+}

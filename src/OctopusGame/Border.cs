@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace OctopusGame {
+    public class Border : MonoBehaviour {
+        public bool Horizontal = true;
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace OctopusGame {
+    public class BubbleGraphicHolder : MonoBehaviour {
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace prefabs.Hypo {
+    public class Surface : MonoBehaviour {
+    }
+}
