@@ -32,7 +32,7 @@ namespace MainScreen {
             Debug.Log("sum is " + sum);
 
             RatingManager.GetInstance().SendQrInfo(msg, infoAnswer => {
-                if (infoAnswer == QrInfoAnswer.Success) {
+                if (infoAnswer == QrInfoAnswer.OK) {
                     OnSucces(sum);
                 }
                 else {
