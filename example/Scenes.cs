@@ -94,6 +94,7 @@ public static partial class Scenes
         Label(name + "NoFoodText", panel.NoFoodPanel.transform, "No coins yet, come back later");
         panel.CollectFoodPanel = Obj(name + "Collect", panel.transform);
         Btn(name + "CollectButton", panel.CollectFoodPanel.transform, () => panel.OnBuyButtonClick(premium));
+        if (premium) return panel;
         panel.MoneyCounter = Obj(name + "Coins", panel.transform);
         Label(name + "CoinsText", panel.MoneyCounter.transform);
         return panel;

@@ -204,8 +204,8 @@ namespace UnityEngine
     /// <summary>Device stand-in: a front and a back camera that show the frame the host set.</summary>
     public class WebCamTexture : Texture
     {
-        private static Color32[] _frame = new Color32[16 * 16];
-        private static int _frameWidth = 16, _frameHeight = 16;
+        private static Color32[] _frame = Enumerable.Repeat(new Color32(255, 255, 255, 255), 240 * 240).ToArray();
+        private static int _frameWidth = 240, _frameHeight = 240;
 
         public static WebCamDevice[] devices => new[]
         {
