@@ -93,6 +93,7 @@ public static partial class Scenes
         panel.NoFoodPanel = Obj(name + "NoFood", panel.transform);
         Label(name + "NoFoodText", panel.NoFoodPanel.transform, "No coins yet, come back later");
         panel.CollectFoodPanel = Obj(name + "Collect", panel.transform);
+        Label(name + "CollectText", panel.CollectFoodPanel.transform, "Your food is here, collect it!");
         Btn(name + "CollectButton", panel.CollectFoodPanel.transform, () => panel.OnBuyButtonClick(premium));
         if (premium) return panel;
         panel.MoneyCounter = Obj(name + "Coins", panel.transform);

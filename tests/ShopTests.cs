@@ -1,0 +1,64 @@
+using System.Linq;
+using Common;
+using Shop;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class ShopTests
+{
+    private static bool Active(string name) => Host.GameObject(name).activeInHierarchy;
+    private static int Units(bool premium) =>
+        Inventory.GetInstance().GetItemInstaces().Where(i => i.IsPremium == premium).Sum(i => i.GetQuantity());
+
+    [Fact]
+    public void J5CoinsRefillAfterTheIntervalAndCollectingGivesFreeFood()
+    {
+        var host = new Host();
+        host.Find<ShopManager>("Managers").MoneyAddIntervalSeconds = 1;
+        host.Run("frames 2");
+        Assert.True(Active("ShopReady") && !Active("MoneyTimer"));
+        var shown = host.Run("click ShopButton", "frames 1", "click FreeFoodCollectButton", "frames 1", "show");
+        Assert.Equal(14, Units(false));
+        Assert.Equal(10, Object.FindObjectsOfType<ShopItemView>().Sum(v => int.Parse(v.GetComponentInChildren<Text>().text)));
+        Assert.Contains("FreeFoodCoinsText: 0", shown);
+        Assert.Contains("MoneyTimerText: 00:00:0", host.Run("click ShopBack", "frames 1", "show"));
+        Assert.True(!Active("ShopReady"));
+        host.Run("click ShopButton", "frames 1");
+        Assert.True(Active("FreeFoodNoFood") && !Active("FreeFoodCollect"));
+        shown = host.Run("sleep 1.1", "frames 2", "show");
+        Assert.Contains("FreeFoodCoinsText: 10", shown);
+        Assert.True(Active("FreeFoodCollect"));
+    }
+
+    [Fact]
+    public void J6ValidReceiptGivesPremiumFood()
+    {
+        var host = new Host();
+        var shown = host.Run("frames 1", "click ShopButton", "qr t=20260101T1200&s=420.00&fn=1&i=2&fp=3&n=1",
+            "click ScanQr", "frames 3", "show");
+        Assert.Contains("QrSum: 420 рублей.", shown);
+        Assert.Equal(3, Units(true));
+        Assert.Equal(0, ShopManager.GetInstance().PremiumMoney);
+        Assert.False(Active("QrGroup"));
+    }
+
+    [Fact]
+    public void J6InvalidReceiptOrRefusedCameraShowsTheErrorScreen()
+    {
+        var host = new Host();
+        var shown = host.Run("frames 1", "click ShopButton", "qr t=2026&s=1", "click ScanQr", "frames 3", "show");
+        Assert.Contains("ErrorText: This receipt's code is not valid", shown);
+        Application.webCamAllowed = false;
+        try
+        {
+            shown = host.Run("click Error", "click ShopButton", "click ScanQr", "frames 1", "show");
+        }
+        finally
+        {
+            Application.webCamAllowed = true;
+        }
+        Assert.Contains("ErrorText: The camera is not allowed", shown);
+        Assert.Equal(0, Units(true));
+    }
+}
