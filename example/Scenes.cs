@@ -5,7 +5,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CharScreen;
+using Comic;
 using Common;
+using Gallery;
 using MainScreen;
 using Shop;
 using UnityEngine;
@@ -263,6 +265,9 @@ public static partial class Scenes
         qr.PermissionErrorText = "The camera is not allowed";
         Btn("ShopBack", shop.transform, layerManager.EnableMainScreen);
 
+        Comic(layerManager, mainScreen.transform);
+        Gallery(mainScreen.transform);
+
         var error = Btn("Error", layerManager.transform, layerManager.OnErrorScreenTap);
         error.gameObject.SetActive(false);
         Label("ErrorText", error.transform, "Something went wrong");
@@ -270,6 +275,74 @@ public static partial class Scenes
         layerManager.MainScrenGroup = mainScreen.transform;
         layerManager.ShopGroup = shop.transform;
         layerManager.ErrorGroup = error.transform;
+    }
+
+    /// <summary>The comic maker: a character group whose "character" is the world root of the photo and stickers.</summary>
+    private static void Comic(LayerManager layerManager, Transform mainScreen)
+    {
+        var root = Obj("ComicRoot", null, false);
+        var ui = Obj("ComicUi", layerManager.transform, false);
+        var comic = ui.AddComponent<ComicManager>();
+        var overlay = Obj("ComicPhotoOverlay", ui.transform, false);
+        Label("ComicPhotoText", overlay.transform, "Photo taken: add stickers, save or share");
+        Btn("ComicSave", overlay.transform, comic.Save);
+        Btn("ComicShare", overlay.transform, comic.Share);
+        Btn("ComicClose", overlay.transform, comic.Close);
+        comic.ComicBg = Obj("ComicBg", root.transform).transform;
+        comic.ComicBg.gameObject.AddComponent<Renderer>();
+        comic.ComicBg.localScale = new Vector3(6, 10, 1);
+        comic.ShareSubject = "My comic";
+        comic.ShareTitle = "Share the comic";
+        comic.ShareText = "Look at my comic!";
+        comic.PermissionErrorText = "The gallery is not allowed";
+        Obj("ComicCamera", ui.transform).AddComponent<CameraPlain>();
+        var images = ui.AddComponent<ImageManager>();
+        images.Pointer = Engine.Prefab(new GameObject("StickerPointer", typeof(SpriteRenderer)));
+        images.Pointer.GetComponent<SpriteRenderer>().sprite = Blank("Pointer");
+        comic.StickerPanel = Obj("StickerPanel", ui.transform, false).transform;
+        Label("StickerPanelText", comic.StickerPanel, "Pick a sticker");
+        foreach (var name in new[] {"Star", "Heart", "Bubble"})
+        {
+            var sticker = Prefab<Draggable>(name);
+            sticker.gameObject.AddComponent<SpriteRenderer>().sprite = Blank(name, 2, 2);
+            Btn("Add" + name, comic.StickerPanel, () => comic.SpawnImage(sticker));
+        }
+        comic.ControlPanel = Obj("ControlPanel", ui.transform, false).transform;
+        Label("ControlPanelText", comic.ControlPanel, "Move, scale, turn, flip or delete the sticker");
+        Btn("ScaleUp", comic.ControlPanel, images.ScaleUp);
+        Btn("ScaleDown", comic.ControlPanel, images.ScaleDown);
+        Btn("RotateCW", comic.ControlPanel, images.RotateCW);
+        Btn("RotateCCW", comic.ControlPanel, images.RotateCCW);
+        Btn("Flip", comic.ControlPanel, images.Flip);
+        Btn("Delete", comic.ControlPanel, images.Delete);
+        Btn("Apply", comic.ControlPanel, images.Apply);
+        layerManager.CharGroups.Add(new LayerManager.CharScreen {Character = root, UiGroup = ui.transform});
+        Btn("ComicFront", mainScreen, () => comic.SetCamera(true));
+        Btn("ComicBack", mainScreen, () => comic.SetCamera(false));
+    }
+
+    private static void Gallery(Transform mainScreen)
+    {
+        var gallery = Obj("Gallery", null, false).AddComponent<GalleryManager>();
+        gallery.Entries = Games.Select(g =>
+        {
+            var portrait = Engine.Prefab(new GameObject(g + "Portrait", typeof(SpriteRenderer))).transform;
+            portrait.GetComponent<SpriteRenderer>().sprite = Blank(g + "Portrait", 3, 3);
+            return new GalleryManager.GalleryEntry {Name = g.ToString(), Tittle = "The " + g + " hero", Prefab = portrait, Text = "All about " + g};
+        }).ToArray();
+        gallery.NameText = Label("GalleryName", gallery.transform);
+        gallery.TittleText = Label("GalleryTitle", gallery.transform);
+        gallery.MainText = Label("GalleryText", gallery.transform);
+        gallery.CharParent = Obj("GalleryPortrait", gallery.transform).transform;
+        gallery.prevButton = Btn("GalleryPrev", gallery.transform, gallery.Prev);
+        gallery.nextButton = Btn("GalleryNext", gallery.transform, gallery.Next);
+        for (int i = 0; i < Games.Length; i++)
+        {
+            var index = i;
+            Btn("GalleryGo" + Games[i], gallery.transform, () => gallery.setCharIndex(index));
+        }
+        Btn("GalleryClose", gallery.transform, () => gallery.gameObject.SetActive(false));
+        Btn("GalleryButton", mainScreen, () => gallery.gameObject.SetActive(true));
     }
 
     private static void MiniGame(RatingGameType game, bool isSuper)
