@@ -56,14 +56,18 @@ public static partial class Scenes
 
     private static AudioClip Clip(string name) => new AudioClip {name = name};
 
+    private static MiniGameLoader.CharNameSceneMapping[] Mapping() => Games.Select(g =>
+        new MiniGameLoader.CharNameSceneMapping {gameType = g, Scene = g + "Scene", SuperScene = g + "SuperScene"}).ToArray();
+
     private static T Prefab<T>(string name) where T : Component => Engine.Prefab(new GameObject(name).AddComponent<T>());
 
-    private static void MainCamera(Vector3 position, float size = 5)
+    private static GameObject MainCamera(Vector3 position, float size = 5)
     {
         var cam = Obj("MainCamera");
         cam.tag = "MainCamera";
         cam.AddComponent<Camera>().orthographicSize = size;
         cam.transform.position = position;
+        return cam;
     }
 
     private static Item Food(string name, int id, int energy, int exp, bool premium)
@@ -110,8 +114,7 @@ public static partial class Scenes
         var managers = Obj("Managers");
         var popUpManager = managers.AddComponent<PopUpManager>();
         managers.AddComponent<RatingManager>();
-        managers.AddComponent<MiniGameLoader>().Char2SceneMapping = Games.Select(g =>
-            new MiniGameLoader.CharNameSceneMapping {gameType = g, Scene = g + "Scene", SuperScene = g + "SuperScene"}).ToArray();
+        managers.AddComponent<MiniGameLoader>().Char2SceneMapping = Mapping();
         var inventory = managers.AddComponent<Inventory>();
         inventory.ItemTypes = new[]
         {
@@ -345,7 +348,4 @@ public static partial class Scenes
         Btn("GalleryButton", mainScreen, () => gallery.gameObject.SetActive(true));
     }
 
-    private static void MiniGame(RatingGameType game, bool isSuper)
-    {
-    }
 }

@@ -18,6 +18,7 @@ public class Host
         Environment.SetEnvironmentVariable("GAME_DATA", DataPath);
         Time.timeScale = 1;
         GameEventManager.Resume(null);
+        Run("release a", "release d", "release space", "unmouse", "untouch");
         Scenes.RegisterAll();
         Capture(() => Engine.LoadSceneNow(scene));
     }

@@ -117,8 +117,103 @@ namespace UnityEngine
             return enter <= exit;
         }
 
+        private const float Skin = 0.01f;
+        private static Dictionary<(Collider2D, Collider2D), bool> _contacts = new Dictionary<(Collider2D, Collider2D), bool>();
+
+        /// <summary>One physics step: move the bodies, push them out of solid boxes, send the messages.</summary>
         internal static void Step(float dt)
         {
+            var colliders = Colliders().ToList();
+            var held = new HashSet<Rigidbody2D>(Engine.SceneComponents(false).OfType<Joint2D>()
+                .Where(j => j.enabled && j.connectedBody != null).Select(j => j.connectedBody));
+            foreach (var body in Engine.SceneComponents(false).OfType<Rigidbody2D>().ToList())
+            {
+                if (held.Contains(body) || body.isKinematic) continue;
+                body.velocity += gravity * body.gravityScale * dt;
+                var move = body.velocity * dt;
+                var steps = Math.Max(1, (int) Math.Ceiling(move.magnitude / 0.2f));
+                for (int i = 0; i < steps; i++)
+                {
+                    body.transform.position += (Vector3) (move / steps);
+                    PushOut(body, colliders);
+                }
+            }
+            var touching = new Dictionary<(Collider2D, Collider2D), bool>();
+            for (int i = 0; i < colliders.Count; i++)
+            for (int j = i + 1; j < colliders.Count; j++)
+            {
+                Collider2D a = colliders[i], b = colliders[j];
+                if (a.attachedRigidbody == b.attachedRigidbody || Gap(a.bounds, b.bounds) > Skin) continue;
+                touching[(a, b)] = _contacts.TryGetValue((a, b), out var wasTrigger) ? wasTrigger : a.isTrigger || b.isTrigger;
+            }
+            var previous = _contacts;
+            _contacts = touching;
+            foreach (var pair in touching.Where(p => !previous.ContainsKey(p.Key)))
+                if (pair.Value) Trigger(pair.Key.Item1, pair.Key.Item2, "OnTriggerEnter2D");
+                else Collide(pair.Key.Item1, pair.Key.Item2);
+            foreach (var pair in previous.Where(p => p.Value && !touching.ContainsKey(p.Key)))
+                if (pair.Key.Item1 && pair.Key.Item2) Trigger(pair.Key.Item1, pair.Key.Item2, "OnTriggerExit2D");
+        }
+
+        /// <summary>The larger of the gaps on the two axes: negative when the boxes overlap.</summary>
+        private static float Gap(Bounds a, Bounds b) =>
+            Math.Max(Math.Max(a.min.x - b.max.x, b.min.x - a.max.x), Math.Max(a.min.y - b.max.y, b.min.y - a.max.y));
+
+        private static void PushOut(Rigidbody2D body, List<Collider2D> colliders)
+        {
+            foreach (var own in colliders.Where(c => c && c.attachedRigidbody == body && !c.isTrigger))
+            foreach (var other in colliders.Where(c => c && c.attachedRigidbody != body && !c.isTrigger))
+            {
+                Bounds a = own.bounds, b = other.bounds;
+                float ox = Math.Min(a.max.x, b.max.x) - Math.Max(a.min.x, b.min.x);
+                float oy = Math.Min(a.max.y, b.max.y) - Math.Max(a.min.y, b.min.y);
+                if (ox <= 0 || oy <= 0) continue;
+                var v = body.velocity;
+                if (ox < oy)
+                {
+                    var sign = a.center.x < b.center.x ? -1 : 1;
+                    body.transform.position += new Vector3(sign * ox, 0, 0);
+                    if (v.x * sign < 0) body.velocity = new Vector2(0, v.y);
+                }
+                else
+                {
+                    var sign = a.center.y < b.center.y ? -1 : 1;
+                    body.transform.position += new Vector3(0, sign * oy, 0);
+                    if (v.y * sign < 0) body.velocity = new Vector2(v.x, 0);
+                }
+            }
+        }
+
+        private static IEnumerable<GameObject> Receivers(Collider2D c) =>
+            new[] {c.gameObject, c.attachedRigidbody ? c.attachedRigidbody.gameObject : c.gameObject}.Distinct();
+
+        private static void Trigger(Collider2D a, Collider2D b, string message)
+        {
+            foreach (var go in Receivers(a)) Engine.SendToObject(go, message, b);
+            foreach (var go in Receivers(b)) Engine.SendToObject(go, message, a);
+        }
+
+        private static void Collide(Collider2D a, Collider2D b)
+        {
+            foreach (var go in Receivers(a)) Engine.SendToObject(go, "OnCollisionEnter2D", Collision(b, a));
+            foreach (var go in Receivers(b)) Engine.SendToObject(go, "OnCollisionEnter2D", Collision(a, b));
+        }
+
+        /// <summary>What the receiver gets: the contact normal points from the other collider toward it.</summary>
+        private static Collision2D Collision(Collider2D other, Collider2D receiver)
+        {
+            Bounds r = receiver.bounds, o = other.bounds;
+            var gapX = Math.Max(r.min.x - o.max.x, o.min.x - r.max.x);
+            var gapY = Math.Max(r.min.y - o.max.y, o.min.y - r.max.y);
+            var normal = gapX > gapY
+                ? new Vector2(r.center.x < o.center.x ? -1 : 1, 0)
+                : new Vector2(0, r.center.y < o.center.y ? -1 : 1);
+            var point = (Vector2) r.ClosestPoint(o.center);
+            return new Collision2D
+            {
+                collider = other, otherCollider = receiver,
+                contacts = new[] {new ContactPoint2D {normal = normal, point = point}}
+            };
         }
     }
 }
