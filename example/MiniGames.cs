@@ -7,8 +7,10 @@ using CharScreen;
 using Common;
 using DuckGame;
 using Hypo;
+using OctopusGame;
 using prefabs.Hypo;
 using Runner;
+using Turtle;
 using UnityEngine;
 
 public static partial class Scenes
@@ -225,11 +227,76 @@ public static partial class Scenes
         Box("ChasingDeath", null, -6, 4, 1, 20, typeof(Obstacle)).AddComponent<ChasingDeath>().direction = new Vector3(1.5f, 0);
     }
 
-    private static void TurtleLevel(GameObject cam)
+    private static TurtleBlock TurtleBlockPrefab(string name, float width, float offset = 0)
     {
+        var block = Engine.Prefab(Box(name, null, 0, 0, width, 1, typeof(Rigidbody2D))).AddComponent<TurtleBlock>();
+        block.GetComponent<BoxCollider2D>().offset = new Vector2(offset, 0);
+        block.gameObject.AddComponent<SpriteRenderer>().sprite = Blank(name, width, 1);
+        return block;
     }
 
+    /// <summary>
+    /// Turtle: blocks hang from the crane and are dropped onto a stack on the ground. The held block
+    /// does not swing here, so the later blocks hang off-centre and one of them misses the stack.
+    /// </summary>
+    private static void TurtleLevel(GameObject cam)
+    {
+        cam.GetComponent<Camera>().orthographicSize = 8;
+        Box("Ground", null, 0, -7.5f, 20, 1, typeof(Ground));
+        var crane = Obj("Crane");
+        crane.transform.position = new Vector3(0, 3);
+        crane.AddComponent<LineRenderer>();
+        crane.AddComponent<Animator>();
+        var turtle = crane.AddComponent<TurtleCharacter>();
+        turtle.xOffset = 1.5f;
+        turtle.Joint = crane.AddComponent<Joint2D>();
+        turtle.spawnPos = crane.transform;
+        turtle.turtle = Obj("Turtle");
+        turtle.turtle.AddComponent<SpriteRenderer>().sprite = Blank("Turtle");
+        turtle.Brackets = new[]
+        {
+            new TurtleCharacter.TurtleBlockBracket {Rating = 0, BlockPull = new[] {TurtleBlockPrefab("WideBlock", 3.4f)}},
+            new TurtleCharacter.TurtleBlockBracket {Rating = 3, BlockPull = new[] {TurtleBlockPrefab("OffCentreBlock", 1, 3)}}
+        };
+    }
+
+    private static Bubble BubblePrefab(string name, int color)
+    {
+        var bubble = Engine.Prefab(Box(name, null, 0, 0, 0.9f, 0.9f)).AddComponent<Bubble>();
+        bubble.Color = color;
+        Obj(name + "Graphic", bubble.transform).AddComponent<BubbleGraphicHolder>().gameObject.AddComponent<SpriteRenderer>().sprite = Blank(name);
+        return bubble;
+    }
+
+    /// <summary>Octopus: a hex field of bubbles under a ceiling, walls on both sides, the shooter below.</summary>
     private static void OctopusLevel(GameObject cam)
     {
+        cam.GetComponent<Camera>().orthographicSize = 8;
+        Box("Ceiling", null, 0, 8, 9, 1, typeof(Border)).GetComponent<BoxCollider2D>().isTrigger = true;
+        foreach (var x in new[] {-4.5f, 4.5f})
+            Box(x < 0 ? "WallLeft" : "WallRight", null, x, 0, 1, 16, typeof(Border)).GetComponent<Border>().Horizontal = false;
+        var manager = Obj("Bubbles").AddComponent<BubbleManager>();
+        manager.transform.position = new Vector3(-3, 7);
+        manager.EmptyBubble = BubblePrefab("Empty", 0);
+        manager.Bubbles = new[] {BubblePrefab("Red", 1), BubblePrefab("Green", 2), BubblePrefab("Blue", 3)};
+        manager.Width = 7;
+        manager.Height = 12;
+        manager.RowsFilledAtStart = 4;
+        manager.MaxGroupSize = 2;
+        manager.NewLineFrequency = 5;
+        Obj("Destruction").AddComponent<DestructionManager>().Speed = 0.05f;
+        var rating = Obj("BubbleRating").AddComponent<BubbleRatingManager>();
+        rating.BubbleCost = 10;
+        rating.DisconnectedBubbleCost = 20;
+        rating.RatingText = Label("BubbleScore", rating.transform);
+        var octopus = Obj("Octopus").AddComponent<OctopusCharacter>();
+        octopus.transform.position = new Vector3(0, -6.5f);
+        Obj("Aim", octopus.transform).AddComponent<LineRenderer>();
+        var projectile = Engine.Prefab(Box("Projectile", null, 0, 0, 0.8f, 0.8f, typeof(Rigidbody2D))).AddComponent<BubbleProjectile>();
+        projectile.Speed = 10;
+        projectile.GetComponent<Rigidbody2D>().gravityScale = 0;
+        projectile.GetComponent<BoxCollider2D>().isTrigger = true;
+        Obj("ProjectileGraphic", projectile.transform).AddComponent<BubbleGraphicHolder>();
+        octopus.Projectile = projectile;
     }
 }
