@@ -6,8 +6,6 @@ using Xunit;
 
 public class CharacterTests
 {
-    private static bool Active(string name) => Host.GameObject(name).activeInHierarchy;
-
     private static Host CatScreen(int energy = 6, int exp = 0)
     {
         var host = new Host();
@@ -32,7 +30,7 @@ public class CharacterTests
         shown = host.Run("drag Apple(Clone) 360 640", "drag Fish(Clone) 360 640", "drag Milk(Clone) 360 640", "frames 1", "show");
         Assert.Null(Host.GameObject("Apple(Clone)"));
         Assert.Empty(Inventory.GetInstance().GetItemInstaces());
-        Assert.True(Active("CatNoFood"));
+        Assert.True(Host.Active("CatNoFood"));
     }
 
     [Fact]
@@ -87,7 +85,7 @@ public class CharacterTests
         var shown = host.Run("click CatPlay", "frames 1", "show");
         Assert.Contains("CatHungryText: Feed me first!", shown);
         Assert.Contains("animator CatHungryMsg: onShow", shown);
-        Assert.True(Active("CatHungryFx"));
+        Assert.True(Host.Active("CatHungryFx"));
     }
 
     [Fact]
@@ -103,11 +101,11 @@ public class CharacterTests
     {
         var host = CatScreen(exp: 190);
         host.Run("drag Apple(Clone) 360 640", "frames 1");
-        Assert.True(Active("CatHeroPopUp"));
+        Assert.True(Host.Active("CatHeroPopUp"));
         host.Run("click CatHeroPopUpClose", "click CatBack", "click CatButton");
-        Assert.False(Active("CatHeroPopUp"));
+        Assert.False(Host.Active("CatHeroPopUp"));
         host.Run("click CatPlay");
-        Assert.True(Active("CatLevelPanel"));
+        Assert.True(Host.Active("CatLevelPanel"));
         Assert.Contains("scene: CatSuperScene", host.Run("click CatSuper", "frames 1", "show"));
         Assert.Equal(5, CharStats.GetForChar(RatingGameType.Cat).Energy);
     }

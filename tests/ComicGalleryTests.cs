@@ -9,8 +9,6 @@ using Xunit;
 
 public class ComicGalleryTests
 {
-    private static bool Active(string name) => Host.GameObject(name).activeInHierarchy;
-
     [Fact]
     public void J13ComicPhotoStickersSaveShareAndClose()
     {
@@ -20,7 +18,7 @@ public class ComicGalleryTests
         Assert.Equal("Back Camera", cam.deviceName);
         Assert.True(cam.isPlaying);
         host.Run("key space", "frames 1", "release space");
-        Assert.True(!cam.isPlaying && Active("ComicPhotoOverlay") && Active("StickerPanel"));
+        Assert.True(!cam.isPlaying && Host.Active("ComicPhotoOverlay") && Host.Active("StickerPanel"));
 
         host.Run("click AddStar", "click ScaleUp");
         var star = Host.GameObject("Star(Clone)").transform;
@@ -44,7 +42,7 @@ public class ComicGalleryTests
         Assert.Contains("Share: files=" + Path.Combine(host.DataPath, "cache", "shared img.png") + " text=Look at my comic!", output);
         host.Run("click ComicClose", "frames 1");
         Assert.Null(Host.GameObject("Heart(Clone)"));
-        Assert.True(Active("MainScreen") && !Active("ComicUi"));
+        Assert.True(Host.Active("MainScreen") && !Host.Active("ComicUi"));
     }
 
     [Fact]

@@ -47,6 +47,11 @@ public class Host
 
     public T Find<T>(string name) where T : Component => GameObject(name).GetComponent<T>();
 
+    public static bool Active(string name) => GameObject(name)?.activeInHierarchy == true;
+
+    /// <summary>The mini-game's score as its UI shows it.</summary>
+    public static int Score() => int.Parse(GameObject("Score").GetComponent<UnityEngine.UI.Text>().text);
+
     public static GameObject GameObject(string name)
     {
         foreach (var t in Resources.FindObjectsOfTypeAll<Transform>())

@@ -8,22 +8,20 @@ using Xunit;
 
 public class MainScreenTests
 {
-    private static bool Active(string name) => Host.GameObject(name).activeInHierarchy;
-
     [Fact]
     public void J1ScreensOpenFromTheirButtonsAndTheErrorScreenReturns()
     {
         var host = new Host();
         host.Run("frames 1");
-        Assert.True(Active("MainScreen"));
+        Assert.True(Host.Active("MainScreen"));
         host.Run("click CatButton");
-        Assert.True(Active("CatUi") && Active("CatChar") && !Active("MainScreen") && !Active("DuckChar"));
+        Assert.True(Host.Active("CatUi") && Host.Active("CatChar") && !Host.Active("MainScreen") && !Host.Active("DuckChar"));
         host.Run("click CatShop");
-        Assert.True(Active("Shop") && !Active("CatUi"));
+        Assert.True(Host.Active("Shop") && !Host.Active("CatUi"));
         LayerManager.GetInstance().ShowErrorScreen("Oops");
         Assert.Contains("ErrorText: Oops", host.Run("show"));
         host.Run("click Error");
-        Assert.True(Active("MainScreen") && !Active("Error"));
+        Assert.True(Host.Active("MainScreen") && !Host.Active("Error"));
     }
 
     [Fact]
@@ -34,7 +32,7 @@ public class MainScreenTests
         var shown = host.Run("frames 1", "click CatButton", "click CatRating", "show");
         Assert.Contains("RatingUserScore: 42", shown);
         Assert.Contains("RatingUpdateText: Все призы получены!", shown);
-        Assert.True(Active("RatingNoExp") && !Active("RatingPersonal"));
+        Assert.True(Host.Active("RatingNoExp") && !Host.Active("RatingPersonal"));
         Assert.Empty(Object.FindObjectsOfType<CharRatingBar>());
     }
 
@@ -43,7 +41,7 @@ public class MainScreenTests
     {
         var host = new Host();
         host.Run("frames 1");
-        Assert.True(Active("WinnerWindow") && !Active("WinnerButton"));
+        Assert.True(Host.Active("WinnerWindow") && !Host.Active("WinnerButton"));
         Assert.Contains("No active object WinnerButton", host.Run("click WinnerButton"));
     }
 
@@ -78,16 +76,16 @@ public class MainScreenTests
     {
         var host = new Host();
         host.Run("frames 1");
-        Assert.False(Active("RateAppWindow"));
+        Assert.False(Host.Active("RateAppWindow"));
         CharStats.GetForChar(RatingGameType.Duck).Expirience = 20;
         Engine.LoadSceneNow("MechnicsScene");
         host.Run("frames 1");
-        Assert.True(Active("RateAppWindow"));
+        Assert.True(Host.Active("RateAppWindow"));
         Assert.Contains("OpenURL: itms-apps://", host.Run("click RateAppRate"));
         Assert.Contains("OpenURL: https://retailer.example/promo/", host.Run("click SiteLinkButton"));
         Engine.LoadSceneNow("MechnicsScene");
         host.Run("frames 1");
-        Assert.False(Active("RateAppWindow"));
+        Assert.False(Host.Active("RateAppWindow"));
     }
 
     [Fact]

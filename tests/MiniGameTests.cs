@@ -12,7 +12,6 @@ using Object = UnityEngine.Object;
 
 public class MiniGameTests
 {
-    private static bool Active(string name) => Host.GameObject(name)?.activeInHierarchy == true;
     private static Transform T(string name) => Host.GameObject(name).transform;
 
     /// <summary>Runs frames until the condition holds; false if it never did.</summary>
@@ -25,8 +24,6 @@ public class MiniGameTests
         }
         return false;
     }
-
-    private static int Score() => int.Parse(Host.GameObject("Score").GetComponent<Text>().text);
 
     private static void Pool(string prefab) =>
         Object.FindObjectsOfType<AbstractSequenceGenerator>()[0].SeqPoolBrackets[0].SeqPool =
@@ -44,7 +41,7 @@ public class MiniGameTests
         Assert.True(T("Cat").position.x < -1);
         Assert.True(GameCharacter.GetInstance().GetRating() > 0);
         Assert.True(Object.FindObjectsOfType<Wall>().Length >= 6);
-        Assert.True(Until(host, () => Active("GameOver")));
+        Assert.True(Until(host, () => Host.Active("GameOver")));
         Assert.Contains("onFail", Host.GameObject("Cat").GetComponent<Animator>().TakeRecord());
     }
 
@@ -61,7 +58,7 @@ public class MiniGameTests
         var block = Object.FindObjectsOfType<Block>().First(b => b.transform.position.y == 7);
         Assert.True(Until(host, () => block == null, 200));
         host.Run("key d");
-        Assert.True(Until(host, () => Active("GameOver")));
+        Assert.True(Until(host, () => Host.Active("GameOver")));
     }
 
     [Fact]
@@ -75,8 +72,8 @@ public class MiniGameTests
         Assert.True(hypo.velocity.x > 3 && hypo.velocity.y > 6);
         host.Run("key space", "frames 10", "release space", "frames 1");
         Assert.True(hypo.velocity.y < 6);
-        Assert.True(Until(host, () => Active("GameOver")));
-        Assert.True(Score() >= 9);
+        Assert.True(Until(host, () => Host.Active("GameOver")));
+        Assert.True(Host.Score() >= 9);
     }
 
     [Fact]
@@ -96,7 +93,7 @@ public class MiniGameTests
         var start = walker.position.y;
         host.Run("frames 10");
         Assert.True(walker.position.y < start);
-        Assert.True(Until(host, () => Active("GameOver")));
+        Assert.True(Until(host, () => Host.Active("GameOver")));
     }
 
     [Fact]
@@ -107,14 +104,14 @@ public class MiniGameTests
         Assert.Equal(5, CharStats.GetForChar(RatingGameType.Cat).Energy);
         Pool("SpikesLeft");
         host.Run("key a");
-        Assert.True(Until(host, () => Active("GameOver")));
-        var score = Score();
+        Assert.True(Until(host, () => Host.Active("GameOver")));
+        var score = Host.Score();
         var reward = RewardRules.GetInstance().GetBracketForRating(score);
-        Assert.False(Active("Cat"));
+        Assert.False(Host.Active("Cat"));
         var shown = host.Run("release a", "show");
         Assert.Contains("GameOverScore: " + score + " очков", shown);
         Assert.Contains("GameOverReward: " + reward.ExpReward, shown);
-        Assert.True(Active("GameOverEnergyBar"));
+        Assert.True(Host.Active("GameOverEnergyBar"));
         Assert.Equal(reward.ExpReward, CharStats.GetForChar(RatingGameType.Cat).Expirience);
         Assert.Contains("scene: CatScene", host.Run("click GameOverRestart", "frames 1", "show"));
         Assert.Equal(4 + reward.EnergyReward, CharStats.GetForChar(RatingGameType.Cat).Energy);
@@ -131,13 +128,13 @@ public class MiniGameTests
         host.Run("frames 1", "click CatButton", "click CatPlay", "click CatSuper", "frames 1");
         Pool("SpikesLeft");
         host.Run("key a");
-        Assert.True(Until(host, () => Active("HeroicGameOver")));
-        var score = Score();
+        Assert.True(Until(host, () => Host.Active("HeroicGameOver")));
+        var score = Host.Score();
         Assert.True(score > 3);
         Assert.Contains("Record: " + score, host.Run("release a", "show"));
         Assert.Equal(score, PersistenceManager.GetCurrentRating(RatingGameType.Cat));
-        Assert.False(Active("GameOver"));
-        Assert.Equal(CharStats.GetForChar(RatingGameType.Cat).Energy <= 0, Active("HeroicGameOverNoEnergy"));
+        Assert.False(Host.Active("GameOver"));
+        Assert.Equal(CharStats.GetForChar(RatingGameType.Cat).Energy <= 0, Host.Active("HeroicGameOverNoEnergy"));
         CharStats.GetForChar(RatingGameType.Cat).Energy = 0;
         Assert.Contains("because char has no energy", host.Run("click HeroicGameOverRestart", "frames 1"));
         Assert.Contains("scene: MechnicsScene", host.Run("click HeroicGameOverBack", "frames 1", "show"));

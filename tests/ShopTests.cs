@@ -7,7 +7,6 @@ using Xunit;
 
 public class ShopTests
 {
-    private static bool Active(string name) => Host.GameObject(name).activeInHierarchy;
     private static int Units(bool premium) =>
         Inventory.GetInstance().GetItemInstaces().Where(i => i.IsPremium == premium).Sum(i => i.GetQuantity());
 
@@ -17,18 +16,18 @@ public class ShopTests
         var host = new Host();
         host.Find<ShopManager>("Managers").MoneyAddIntervalSeconds = 1;
         host.Run("frames 2");
-        Assert.True(Active("ShopReady") && !Active("MoneyTimer"));
+        Assert.True(Host.Active("ShopReady") && !Host.Active("MoneyTimer"));
         var shown = host.Run("click ShopButton", "frames 1", "click FreeFoodCollectButton", "frames 1", "show");
         Assert.Equal(14, Units(false));
         Assert.Equal(10, Object.FindObjectsOfType<ShopItemView>().Sum(v => int.Parse(v.GetComponentInChildren<Text>().text)));
         Assert.Contains("FreeFoodCoinsText: 0", shown);
         Assert.Contains("MoneyTimerText: 00:00:0", host.Run("click ShopBack", "frames 1", "show"));
-        Assert.True(!Active("ShopReady"));
+        Assert.True(!Host.Active("ShopReady"));
         host.Run("click ShopButton", "frames 1");
-        Assert.True(Active("FreeFoodNoFood") && !Active("FreeFoodCollect"));
+        Assert.True(Host.Active("FreeFoodNoFood") && !Host.Active("FreeFoodCollect"));
         shown = host.Run("sleep 1.1", "frames 2", "show");
         Assert.Contains("FreeFoodCoinsText: 10", shown);
-        Assert.True(Active("FreeFoodCollect"));
+        Assert.True(Host.Active("FreeFoodCollect"));
     }
 
     [Fact]
@@ -40,7 +39,7 @@ public class ShopTests
         Assert.Contains("QrSum: 420 рублей.", shown);
         Assert.Equal(3, Units(true));
         Assert.Equal(0, ShopManager.GetInstance().PremiumMoney);
-        Assert.False(Active("QrGroup"));
+        Assert.False(Host.Active("QrGroup"));
     }
 
     [Fact]

@@ -10,9 +10,6 @@ using Object = UnityEngine.Object;
 
 public class TurtleOctopusTests
 {
-    private static bool Active(string name) => Host.GameObject(name)?.activeInHierarchy == true;
-    private static int Score() => int.Parse(Host.GameObject("Score").GetComponent<Text>().text);
-
     private static Rigidbody2D Hanging() => Object.FindObjectsOfType<Joint2D>()[0].connectedBody;
 
     [Fact]
@@ -28,19 +25,19 @@ public class TurtleOctopusTests
         host.Run("mouse 360 640", "frames 1", "unmouse", "frames 150");
         Assert.NotSame(first, Hanging());
         Assert.Equal(4, crane.position.y, 3);
-        Assert.Equal(1, Score());
+        Assert.Equal(1, Host.Score());
         host.Run("mouse 360 640", "frames 1", "unmouse", "frames 150");
-        Assert.Equal(2, Score());
+        Assert.Equal(2, Host.Score());
         Assert.Equal(5, crane.position.y, 3);
         for (int i = 0; i < 3; i++) host.Run("mouse 360 640", "frames 1", "unmouse", "frames 150");
-        Assert.True(Active("GameOver"));
+        Assert.True(Host.Active("GameOver"));
         Assert.Contains("GameOverScore: 4 очков", host.Run("show"));
 
         host = new Host("TurtleScene");
         host.Run("frames 2");
         Hanging().transform.position = new Vector3(9, 3);
         host.Run("mouse 360 640", "frames 1", "unmouse", "frames 80");
-        Assert.True(Active("GameOver"));
+        Assert.True(Host.Active("GameOver"));
     }
 
     private static Dictionary<Vector2, Bubble> Field()
@@ -75,7 +72,7 @@ public class TurtleOctopusTests
         var host = new Host("OctopusScene");
         host.Run("frames 2", "mouse 360 100", "frames 2");
         var line = Host.GameObject("Aim").GetComponent<LineRenderer>();
-        Assert.True(Active("Aim"));
+        Assert.True(Host.Active("Aim"));
         Assert.Equal(Color.red.g, line.startColor.g);
         var projectile = Object.FindObjectsOfType<BubbleProjectile>()[0];
         host.Run("unmouse", "frames 20");
@@ -88,7 +85,7 @@ public class TurtleOctopusTests
         Assert.True(Field().Values.Count(b => b.Color != 0) == filled + 1 || BubbleRatingManager.GetInstance().TotalRating > 0);
         Shoot(Field()[new Vector2(3, 11)], 1);
         host.Run("frames 100");
-        Assert.True(Active("GameOver"));
+        Assert.True(Host.Active("GameOver"));
     }
 
     [Fact]
