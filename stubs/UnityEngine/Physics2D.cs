@@ -19,7 +19,6 @@ namespace UnityEngine
         public float mass = 1f;
         public float gravityScale = 1f;
         public bool freezeRotation;
-        public bool isKinematic;
 
         public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force) =>
             velocity += mode == ForceMode2D.Impulse ? force / mass : force * Time.fixedDeltaTime / mass;
@@ -42,7 +41,7 @@ namespace UnityEngine
 
     public class BoxCollider2D : Collider2D
     {
-        public Vector2 size = Vector2.one;
+        public Vector2 size = new Vector2(1, 1);
 
         public override Bounds bounds
         {
@@ -63,13 +62,11 @@ namespace UnityEngine
     public struct ContactPoint2D
     {
         public Vector2 normal { get; internal set; }
-        public Vector2 point { get; internal set; }
     }
 
     public class Collision2D
     {
         public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
         public GameObject gameObject => collider.gameObject;
         public ContactPoint2D[] contacts { get; internal set; }
     }
@@ -77,7 +74,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
-        public Vector2 point { get; internal set; }
         public float distance { get; internal set; }
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
@@ -103,7 +99,7 @@ namespace UnityEngine
                 float enter = 0, exit = distance;
                 if (!Slab(origin.x, dir.x, b.min.x, b.max.x, ref enter, ref exit) ||
                     !Slab(origin.y, dir.y, b.min.y, b.max.y, ref enter, ref exit)) continue;
-                hits.Add(new RaycastHit2D {collider = c, distance = enter, point = origin + dir * enter});
+                hits.Add(new RaycastHit2D {collider = c, distance = enter});
             }
             return hits.OrderBy(h => h.distance).ToArray();
         }
@@ -128,7 +124,7 @@ namespace UnityEngine
                 .Where(j => j.enabled && j.connectedBody != null).Select(j => j.connectedBody));
             foreach (var body in Engine.SceneComponents(false).OfType<Rigidbody2D>().ToList())
             {
-                if (held.Contains(body) || body.isKinematic) continue;
+                if (held.Contains(body)) continue;
                 body.velocity += gravity * body.gravityScale * dt;
                 var move = body.velocity * dt;
                 var steps = Math.Max(1, (int) Math.Ceiling(move.magnitude / 0.2f));
@@ -208,11 +204,10 @@ namespace UnityEngine
             var normal = gapX > gapY
                 ? new Vector2(r.center.x < o.center.x ? -1 : 1, 0)
                 : new Vector2(0, r.center.y < o.center.y ? -1 : 1);
-            var point = (Vector2) r.ClosestPoint(o.center);
             return new Collision2D
             {
-                collider = other, otherCollider = receiver,
-                contacts = new[] {new ContactPoint2D {normal = normal, point = point}}
+                collider = other,
+                contacts = new[] {new ContactPoint2D {normal = normal}}
             };
         }
     }

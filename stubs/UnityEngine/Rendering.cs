@@ -15,7 +15,6 @@ namespace UnityEngine
 
         public static CameraCallback onPostRender;
 
-        public bool orthographic = true;
         public float orthographicSize = 5;
         public RenderTexture targetTexture;
 
@@ -44,15 +43,15 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Vector2 size = Vector2.one;
+        public Vector2 size = new Vector2(1, 1);
     }
 
     public class Material : Object
     {
         public Texture mainTexture;
-        public Vector2 mainTextureOffset;
+        private Vector2 _offset;
 
-        public void SetTextureOffset(string propertyName, Vector2 offset) => mainTextureOffset = offset;
+        public void SetTextureOffset(string propertyName, Vector2 offset) => _offset = offset;
     }
 
     public class Renderer : Component
@@ -104,7 +103,6 @@ namespace UnityEngine
 
     public enum TextAnchor
     {
-        UpperLeft,
         MiddleCenter
     }
 
@@ -248,7 +246,6 @@ namespace UnityEngine
         public void SetTrigger(string name) => _triggers.Add(name);
         public void SetBool(string name, bool value) => _values[name] = value;
         public void SetFloat(string name, float value) => _values[name] = value;
-        public bool GetBool(string name) => _values.TryGetValue(name, out var v) && (bool) v;
 
         /// <summary>Host call: what it got since the last call, then forgets it.</summary>
         public string TakeRecord()

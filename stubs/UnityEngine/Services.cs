@@ -127,14 +127,12 @@ namespace UnityEngine
     public enum RuntimePlatform
     {
         LinuxPlayer,
-        Android,
-        IPhonePlayer
+        Android
     }
 
     public enum UserAuthorization
     {
-        WebCam,
-        Microphone
+        WebCam
     }
 
     public static class Application
