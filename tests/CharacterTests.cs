@@ -92,7 +92,9 @@ public class CharacterTests
     public void J4PlayStartsTrainingAndSpendsEnergy()
     {
         var host = CatScreen(energy: 2);
-        Assert.Contains("scene: CatScene", host.Run("click CatPlay", "frames 1", "show"));
+        var shown = host.Run("click CatPlay", "frames 1", "show");
+        Assert.Contains("scene: CatScene", shown);
+        Assert.DoesNotContain("Exception", shown);
         Assert.Equal(1, CharStats.GetForChar(RatingGameType.Cat).Energy);
     }
 

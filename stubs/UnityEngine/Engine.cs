@@ -370,7 +370,7 @@ namespace UnityEngine
             if (pendingScene == null) return;
             var sceneName = pendingScene;
             pendingScene = null;
-            foreach (var go in Objects.Where(o => o.transform.parent == null && !o.keepOnLoad).ToList()) DestroyNow(go);
+            foreach (var go in Objects.Where(o => o.transform.parent == null && !o.keepOnLoad).Reverse().ToList()) DestroyNow(go);
             ProcessDestroys();
             if (!Builders.TryGetValue(sceneName, out var builder))
             {
