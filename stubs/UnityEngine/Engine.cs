@@ -91,9 +91,6 @@ namespace UnityEngine
             Objects.Where(go => !go.destroyed && !go.IsPrefab && (includeInactive || go.activeInHierarchy))
                 .SelectMany(go => go.components).Where(c => !c.destroyed);
 
-        internal static IEnumerable<GameObject> SceneObjects() =>
-            Objects.Where(go => !go.destroyed && !go.IsPrefab).ToList();
-
         private static bool Live(GameObject go) => !_building && !go.destroyed && !go.IsPrefab;
 
         private static void CallStarts()

@@ -120,8 +120,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; set; } = 720;
-        public static int height { get; set; } = 1280;
+        public static int width => 720;
+        public static int height => 1280;
     }
 
     public enum RuntimePlatform
