@@ -260,11 +260,15 @@ public static partial class Scenes
         };
     }
 
-    private static Bubble BubblePrefab(string name, int color)
+    private static Bubble BubblePrefab(string name, int color, RuntimeAnimatorController popping)
     {
         var bubble = Engine.Prefab(Box(name, null, 0, 0, 0.9f, 0.9f)).AddComponent<Bubble>();
         bubble.Color = color;
-        Obj(name + "Graphic", bubble.transform).AddComponent<BubbleGraphicHolder>().gameObject.AddComponent<SpriteRenderer>().sprite = Blank(name);
+        var graphic = Obj(name + "Graphic", bubble.transform);
+        graphic.AddComponent<BubbleGraphicHolder>();
+        graphic.AddComponent<SpriteRenderer>().sprite = Blank(name);
+        graphic.AddComponent<Animator>().runtimeAnimatorController = popping;
+        graphic.AddComponent<BubbleDestructor>();
         return bubble;
     }
 
@@ -275,10 +279,13 @@ public static partial class Scenes
         Box("Ceiling", null, 0, 8, 9, 1, typeof(Border)).GetComponent<BoxCollider2D>().isTrigger = true;
         foreach (var x in new[] {-4.5f, 4.5f})
             Box(x < 0 ? "WallLeft" : "WallRight", null, x, 0, 1, 16, typeof(Border)).GetComponent<Border>().Horizontal = false;
+        var pop = new AnimationClip {name = "Pop"};
+        pop.AddEvent(new AnimationEvent {time = 0.1f, functionName = "OnDestroyComplete"});
+        var popping = new RuntimeAnimatorController {clips = {["destroy"] = pop}};
         var manager = Obj("Bubbles").AddComponent<BubbleManager>();
         manager.transform.position = new Vector3(-3, 7);
-        manager.EmptyBubble = BubblePrefab("Empty", 0);
-        manager.Bubbles = new[] {BubblePrefab("Red", 1), BubblePrefab("Green", 2), BubblePrefab("Blue", 3)};
+        manager.EmptyBubble = BubblePrefab("Empty", 0, popping);
+        manager.Bubbles = new[] {BubblePrefab("Red", 1, popping), BubblePrefab("Green", 2, popping), BubblePrefab("Blue", 3, popping)};
         manager.Width = 7;
         manager.Height = 12;
         manager.RowsFilledAtStart = 4;

@@ -56,6 +56,14 @@ public static partial class Scenes
 
     private static AudioClip Clip(string name) => new AudioClip {name = name};
 
+    /// <summary>A character's animation: while it plays it sets CharAudioController.state, which picks the sound.</summary>
+    private static AnimationClip SoundState(string name, float length, int state)
+    {
+        var clip = new AnimationClip {name = name};
+        clip.SetCurve("", typeof(CharAudioController), "state", AnimationCurve.Constant(0, length, state));
+        return clip;
+    }
+
     private static MiniGameLoader.CharNameSceneMapping[] Mapping() => Games.Select(g =>
         new MiniGameLoader.CharNameSceneMapping {gameType = g, Scene = g + "Scene", SuperScene = g + "SuperScene"}).ToArray();
 
@@ -152,6 +160,11 @@ public static partial class Scenes
         ratingWindow.RatingBarPrefab.RatingScore = Label("RatingScore", ratingWindow.RatingBarPrefab.transform);
         Btn("RatingClose", ratingWindow.transform, () => ratingWindow.gameObject.SetActive(false));
 
+        var charAnimations = new RuntimeAnimatorController
+        {
+            idle = SoundState("Idle", 1, 0),
+            clips = {["onTap"] = SoundState("Tap", 0.5f, 1), ["onFeed"] = SoundState("Eat", 1, 2), ["isHungry"] = SoundState("Sleep", 1, 3)}
+        };
         var characters = Obj("Characters");
         var mainScreen = Obj("MainScreen", layerManager.transform);
         foreach (var game in Games)
@@ -161,7 +174,7 @@ public static partial class Scenes
             var character = ch.AddComponent<Character>();
             character.RatingGameType = game;
             ch.AddComponent<BoxCollider2D>().size = new Vector2(3, 3);
-            ch.AddComponent<Animator>();
+            ch.AddComponent<Animator>().runtimeAnimatorController = charAnimations;
             Obj(g + "HungryFx", ch.transform, false).AddComponent<ParticleSystem>();
             ch.AddComponent<AudioSource>();
             var audio = ch.AddComponent<CharAudioController>();

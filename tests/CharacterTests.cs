@@ -63,6 +63,16 @@ public class CharacterTests
     }
 
     [Fact]
+    public void J12CharacterAnimationsPlayTheSleepTapAndEatSounds()
+    {
+        var host = CatScreen(energy: 0);
+        Assert.Contains("audio CatChar: CatSleep", host.Run("frames 2", "show"));
+        Assert.Contains("audio CatChar: CatTap1", host.Run("tap CatChar", "frames 2", "show"));
+        Assert.Contains("audio CatChar: CatTap2", host.Run("frames 30", "tap CatChar", "frames 2", "show"));
+        Assert.Contains("audio CatChar: CatEat", host.Run("drag Apple(Clone) 360 640", "frames 2", "show"));
+    }
+
+    [Fact]
     public void J3ProgressInventoryRatingsAndSettingsSurviveARestart()
     {
         var host = new Host();

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (not Unity's code): the player loop that the host drives. It sends
-// the scripts' messages by name, runs coroutines and invokes, destroys at the end of the frame,
+// the scripts' messages by name, runs coroutines, invokes and animators, destroys at the end of the frame,
 // copies object trees for Instantiate and loads scenes through the builders the host registered.
 using System;
 using System.Collections;
@@ -71,6 +71,8 @@ namespace UnityEngine
             foreach (var mb in LiveBehaviours().Where(Started.Contains)) Send(mb, "Update");
             RunCoroutines();
             RunInvokes();
+            foreach (var animator in SceneComponents(false).OfType<Animator>().ToList())
+                if (!animator.destroyed && animator.enabled && animator.gameObject.activeInHierarchy) Guard(() => animator.Tick(Time.deltaTime));
             if (Camera.main != null) Camera.onPostRender?.Invoke(Camera.main);
             ProcessDestroys();
             ProcessSceneLoad();

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (not Unity's code): camera, renderers, textures, the webcam device,
-// animator, particles and audio. Nothing is drawn: a sprite is a blank placeholder with a size, a
-// read texture is blank, and the animator and audio record what they are told so the host can show it.
+// animator and its clips, particles and audio. Nothing is drawn: a sprite is a blank placeholder with a
+// size, a read texture is blank, the animator records what it is told and plays clips that set values
+// and fire events, and audio records what plays, so the host can show it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -237,14 +238,27 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Records the triggers and parameter values it is given, for the host's show.</summary>
+    /// <summary>
+    /// Records the triggers and parameter values it is given, for the host's show, and plays the clips
+    /// of its controller: a trigger's clip once, then the clip of a bool that is true, else the idle one.
+    /// </summary>
     public class Animator : Behaviour
     {
+        public RuntimeAnimatorController runtimeAnimatorController;
         [NonSerialized] private readonly List<string> _triggers = new List<string>();
         [NonSerialized] private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
+        [NonSerialized] private readonly Dictionary<string, bool> _bools = new Dictionary<string, bool>();
+        [NonSerialized] private AnimationClip _clip;
+        [NonSerialized] private bool _once;
+        [NonSerialized] private float _time;
 
-        public void SetTrigger(string name) => _triggers.Add(name);
-        public void SetBool(string name, bool value) => _values[name] = value;
+        public void SetTrigger(string name)
+        {
+            _triggers.Add(name);
+            if (runtimeAnimatorController != null && runtimeAnimatorController.clips.TryGetValue(name, out var clip)) Play(clip, true);
+        }
+
+        public void SetBool(string name, bool value) => _values[name] = _bools[name] = value;
         public void SetFloat(string name, float value) => _values[name] = value;
 
         /// <summary>Host call: what it got since the last call, then forgets it.</summary>
@@ -256,6 +270,90 @@ namespace UnityEngine
             _values.Clear();
             return text;
         }
+
+        private void Play(AnimationClip clip, bool once)
+        {
+            _clip = clip;
+            _once = once;
+            _time = 0;
+        }
+
+        private AnimationClip Resting()
+        {
+            foreach (var b in _bools)
+                if (b.Value && runtimeAnimatorController.clips.TryGetValue(b.Key, out var clip)) return clip;
+            return runtimeAnimatorController.idle;
+        }
+
+        /// <summary>Engine call, each frame after Update: the clip plays on, sets its values and fires its events.</summary>
+        internal void Tick(float deltaTime)
+        {
+            if (runtimeAnimatorController == null) return;
+            if (!_once && _clip != Resting()) Play(Resting(), false);
+            if (_clip == null) return;
+            var from = _time;
+            _time += deltaTime;
+            _clip.Sample(gameObject, from, _time);
+            if (_time < _clip.length) return;
+            if (_once) Play(Resting(), false);
+            else _time -= _clip.length;
+        }
+    }
+
+    /// <summary>The animator controller asset, plain: a clip per trigger or bool name, and an idle clip.</summary>
+    public class RuntimeAnimatorController : Object
+    {
+        public AnimationClip idle;
+        public readonly Dictionary<string, AnimationClip> clips = new Dictionary<string, AnimationClip>();
+    }
+
+    /// <summary>A clip: constant values set on fields of components while it plays, and events that call a method by name.</summary>
+    public class AnimationClip : Object
+    {
+        private readonly List<(string path, Type type, string property, AnimationCurve curve)> _curves =
+            new List<(string, Type, string, AnimationCurve)>();
+        private readonly List<AnimationEvent> _events = new List<AnimationEvent>();
+
+        public float length { get; private set; }
+
+        public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
+        {
+            _curves.Add((relativePath, type, propertyName, curve));
+            length = Math.Max(length, curve.end);
+        }
+
+        public void AddEvent(AnimationEvent evt)
+        {
+            _events.Add(evt);
+            length = Math.Max(length, evt.time);
+        }
+
+        /// <summary>Sets the values on the animated object (or its descendant at the path) and fires the events from one time to the next.</summary>
+        internal void Sample(GameObject go, float from, float to)
+        {
+            foreach (var (path, type, property, curve) in _curves)
+            {
+                var target = (path == "" ? go : go.Tree(true).FirstOrDefault(o => o.name == path))?.GetComponent(type);
+                var field = type.GetField(property, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                if (target != null) field.SetValue(target, Convert.ChangeType(curve.value, field.FieldType));
+            }
+            foreach (var evt in _events.Where(e => e.time >= from && (e.time < to || to >= length)).ToList())
+                Engine.SendToObject(go, evt.functionName);
+        }
+    }
+
+    public class AnimationCurve
+    {
+        internal float end, value;
+
+        public static AnimationCurve Constant(float timeStart, float timeEnd, float value) =>
+            new AnimationCurve {end = timeEnd, value = value};
+    }
+
+    public class AnimationEvent
+    {
+        public float time;
+        public string functionName;
     }
 
     public class ParticleSystem : Component
