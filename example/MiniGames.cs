@@ -220,7 +220,6 @@ public static partial class Scenes
         };
         var runner = Character<RunnerCharacter>("Runner", 2, 3);
         runner.Velocity = 0.01f;
-        runner.MinimumHorizontalSpeed = 2;
         runner.MaxVerticalSpeed = 3;
         Follow(cam, runner.transform, false);
         cam.transform.position = new Vector3(2, 4, -10);

@@ -72,28 +72,44 @@ public class MiniGameTests
         Assert.True(hypo.velocity.x > 3 && hypo.velocity.y > 6);
         host.Run("key space", "frames 10", "release space", "frames 1");
         Assert.True(hypo.velocity.y < 6);
-        Assert.True(Until(host, () => Host.Active("GameOver")));
+        Assert.True(Until(host, () => hypo.velocity == Vector2.zero, 200));
+        var rest = hypo.transform.position.x;
+        host.Run("frames 50");
+        Assert.Equal(rest, hypo.transform.position.x, 3);
+        Assert.False(Host.Active("GameOver"));
+        for (int i = 0; i < 20 && !Host.Active("GameOver"); i++) host.Run("key space", "frames 30", "release space", "frames 100");
+        Assert.True(Host.Active("GameOver"));
         Assert.True(Host.Score() >= 9);
     }
 
     [Fact]
-    public void J18RunnerFliesSpeedsMeetsWalkersAndIsChased()
+    public void J18RunnerFliesSpeedsAndMeetsWalkers()
     {
         var host = new Host("RunnerScene");
         Pool("Walkers");
         var runner = Host.GameObject("Runner").GetComponent<Rigidbody2D>();
-        var death = T("ChasingDeath").position.x;
         host.Run("frames 2", "key space", "frames 40");
         Assert.True(runner.transform.position.y > 4.5f && runner.velocity.y <= 3);
-        Assert.True(runner.velocity.x > 2);
-        Assert.True(T("ChasingDeath").position.x > death);
+        Assert.True(runner.velocity.x > 0.5f);
         host.Run("release space");
-        Assert.True(Until(host, () => Host.GameObject("Walker(Clone)") != null, 400));
+        Assert.True(Until(host, () =>
+        {
+            host.Run("key space", "frames 1", "release space", "frames 3");
+            return Host.GameObject("Walker(Clone)") != null;
+        }, 400));
         var walker = T("Walker(Clone)");
         var start = walker.position.y;
         host.Run("frames 10");
         Assert.True(walker.position.y < start);
         Assert.True(Until(host, () => Host.Active("GameOver")));
+    }
+
+    [Fact]
+    public void J18RunnerThatKeepsToTheGroundIsCaughtByTheChasingDeath()
+    {
+        var host = new Host("RunnerScene");
+        Assert.True(Until(host, () => Host.Active("GameOver"), 400));
+        Assert.True(Host.Score() <= 2);
     }
 
     [Fact]

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's 2D physics (not Unity's code, not a physics engine): bodies
-// integrate velocity and gravity, colliders are axis-aligned boxes, overlaps send collision and
-// trigger messages, and rays test the boxes.
+// integrate velocity and gravity, colliders are axis-aligned boxes, a body pushed out of a solid box
+// loses its speed into it and some along it (friction), overlaps send collision and trigger
+// messages, and rays test the boxes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -169,16 +170,20 @@ namespace UnityEngine
                 {
                     var sign = a.center.x < b.center.x ? -1 : 1;
                     body.transform.position += new Vector3(sign * ox, 0, 0);
-                    if (v.x * sign < 0) body.velocity = new Vector2(0, v.y);
+                    if (v.x * sign < 0) body.velocity = new Vector2(0, Rubbed(v.y, v.x));
                 }
                 else
                 {
                     var sign = a.center.y < b.center.y ? -1 : 1;
                     body.transform.position += new Vector3(0, sign * oy, 0);
-                    if (v.y * sign < 0) body.velocity = new Vector2(v.x, 0);
+                    if (v.y * sign < 0) body.velocity = new Vector2(Rubbed(v.x, v.y), 0);
                 }
             }
         }
+
+        /// <summary>Friction of the default material (0.4): the speed along the surface drops by 0.4 times the speed removed, not past zero.</summary>
+        private static float Rubbed(float along, float removed) =>
+            Math.Sign(along) * Math.Max(0, Math.Abs(along) - 0.4f * Math.Abs(removed));
 
         private static IEnumerable<GameObject> Receivers(Collider2D c) =>
             new[] {c.gameObject, c.attachedRigidbody ? c.attachedRigidbody.gameObject : c.gameObject}.Distinct();
