@@ -80,12 +80,12 @@ public static partial class Scenes
                 TurtleLevel(cam);
                 break;
             case RatingGameType.Octopus:
-                OctopusLevel(cam);
+                OctopusLevel(cam, ui.ScoreText);
                 break;
         }
     }
 
-    /// <summary>A camera that follows the character forward on one axis, with a deadly edge behind it.</summary>
+    /// <summary>A camera that follows the character forward on one axis, with a deadly edge behind it as wide as a fall can lean.</summary>
     private static void Follow(GameObject cam, Transform target, bool vertical)
     {
         var flow = cam.AddComponent<CameraFlow>();
@@ -93,7 +93,7 @@ public static partial class Scenes
         flow.FlowSpeed = 0.1f;
         flow.LockX = vertical;
         flow.LockY = !vertical;
-        if (vertical) Box("Abyss", cam.transform, 0, -7, 20, 1, typeof(Obstacle));
+        if (vertical) Box("Abyss", cam.transform, 0, -7, 100000, 1, typeof(Obstacle));
     }
 
     /// <summary>Cat: two walls a sequence, spikes on one of them.</summary>
@@ -271,13 +271,13 @@ public static partial class Scenes
         return bubble;
     }
 
-    /// <summary>Octopus: a hex field of bubbles under a ceiling, walls on both sides, the shooter below.</summary>
-    private static void OctopusLevel(GameObject cam)
+    /// <summary>Octopus: a hex field of bubbles under a ceiling, walls on both sides ending above the shooter, the shooter below.</summary>
+    private static void OctopusLevel(GameObject cam, UnityEngine.UI.Text score)
     {
         cam.GetComponent<Camera>().orthographicSize = 8;
         Box("Ceiling", null, 0, 8, 9, 1, typeof(Border)).GetComponent<BoxCollider2D>().isTrigger = true;
         foreach (var x in new[] {-4.5f, 4.5f})
-            Box(x < 0 ? "WallLeft" : "WallRight", null, x, 0, 1, 16, typeof(Border)).GetComponent<Border>().Horizontal = false;
+            Box(x < 0 ? "WallLeft" : "WallRight", null, x, 1.5f, 1, 13, typeof(Border)).GetComponent<Border>().Horizontal = false;
         var pop = new AnimationClip {name = "Pop"};
         pop.AddEvent(new AnimationEvent {time = 0.1f, functionName = "OnDestroyComplete"});
         var popping = new RuntimeAnimatorController {clips = {["destroy"] = pop}};
@@ -294,7 +294,7 @@ public static partial class Scenes
         var rating = Obj("BubbleRating").AddComponent<BubbleRatingManager>();
         rating.BubbleCost = 10;
         rating.DisconnectedBubbleCost = 20;
-        rating.RatingText = Label("BubbleScore", rating.transform);
+        rating.RatingText = score;
         var octopus = Obj("Octopus").AddComponent<OctopusCharacter>();
         octopus.transform.position = new Vector3(0, -6.5f);
         Obj("Aim", octopus.transform).AddComponent<LineRenderer>();

@@ -19,7 +19,15 @@ public static class Program
         string line;
         while ((line = Console.ReadLine()) != null)
         {
-            if (line.Trim().Length > 0) Run(line.Trim());
+            if (line.Trim().Length == 0) continue;
+            try
+            {
+                Run(line.Trim());
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("Can't run '" + line.Trim().Split(' ')[0] + "': " + e.Message);
+            }
         }
     }
 
@@ -73,7 +81,12 @@ public static class Program
                 Type(Find(arg), parts.Length > 2 ? parts[2] : "");
                 break;
             case "qr":
-                ShowQr(line.Substring(3).Trim());
+                ShowQr(line.Substring(2).Trim());
+                break;
+            case "deny":
+                if (arg == "camera") Application.webCamAllowed = false;
+                else if (arg == "gallery") NativeGallery.permission = NativeGallery.Permission.Denied;
+                else Console.WriteLine("Deny what: camera or gallery?");
                 break;
             case "show":
                 Show();

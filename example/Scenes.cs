@@ -315,7 +315,7 @@ public static partial class Scenes
         var images = ui.AddComponent<ImageManager>();
         images.Pointer = Engine.Prefab(new GameObject("StickerPointer", typeof(SpriteRenderer)));
         images.Pointer.GetComponent<SpriteRenderer>().sprite = Blank("Pointer");
-        comic.StickerPanel = Obj("StickerPanel", ui.transform, false).transform;
+        comic.StickerPanel = Obj("StickerPanel", overlay.transform, false).transform;
         Label("StickerPanelText", comic.StickerPanel, "Pick a sticker");
         foreach (var name in new[] {"Star", "Heart", "Bubble"})
         {
@@ -323,7 +323,7 @@ public static partial class Scenes
             sticker.gameObject.AddComponent<SpriteRenderer>().sprite = Blank(name, 2, 2);
             Btn("Add" + name, comic.StickerPanel, () => comic.SpawnImage(sticker));
         }
-        comic.ControlPanel = Obj("ControlPanel", ui.transform, false).transform;
+        comic.ControlPanel = Obj("ControlPanel", overlay.transform, false).transform;
         Label("ControlPanelText", comic.ControlPanel, "Move, scale, turn, flip or delete the sticker");
         Btn("ScaleUp", comic.ControlPanel, images.ScaleUp);
         Btn("ScaleDown", comic.ControlPanel, images.ScaleDown);

@@ -70,7 +70,7 @@ public class TurtleOctopusTests
     public void J20AimingShootingAndFillingTheBottomRowEndTheGame()
     {
         var host = new Host("OctopusScene");
-        host.Run("frames 2", "mouse 360 100", "frames 2");
+        host.Run("frames 2", "mouse 0 10", "frames 2");
         var line = Host.GameObject("Aim").GetComponent<LineRenderer>();
         Assert.True(Host.Active("Aim"));
         Assert.Equal(Color.red.g, line.startColor.g);
