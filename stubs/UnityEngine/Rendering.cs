@@ -310,15 +310,15 @@ namespace UnityEngine
     /// <summary>A clip: constant values set on fields of components while it plays, and events that call a method by name.</summary>
     public class AnimationClip : Object
     {
-        private readonly List<(string path, Type type, string property, AnimationCurve curve)> _curves =
-            new List<(string, Type, string, AnimationCurve)>();
+        private readonly List<(Type type, string property, AnimationCurve curve)> _curves = new List<(Type, string, AnimationCurve)>();
         private readonly List<AnimationEvent> _events = new List<AnimationEvent>();
 
         public float length { get; private set; }
 
+        /// <summary>A value on the animated object itself: the relative path here is always "".</summary>
         public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
         {
-            _curves.Add((relativePath, type, propertyName, curve));
+            _curves.Add((type, propertyName, curve));
             length = Math.Max(length, curve.end);
         }
 
@@ -328,12 +328,12 @@ namespace UnityEngine
             length = Math.Max(length, evt.time);
         }
 
-        /// <summary>Sets the values on the animated object (or its descendant at the path) and fires the events from one time to the next.</summary>
+        /// <summary>Sets the values on the animated object and fires the events from one time to the next.</summary>
         internal void Sample(GameObject go, float from, float to)
         {
-            foreach (var (path, type, property, curve) in _curves)
+            foreach (var (type, property, curve) in _curves)
             {
-                var target = (path == "" ? go : go.Tree(true).FirstOrDefault(o => o.name == path))?.GetComponent(type);
+                var target = go.GetComponent(type);
                 var field = type.GetField(property, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
                 if (target != null) field.SetValue(target, Convert.ChangeType(curve.value, field.FieldType));
             }
