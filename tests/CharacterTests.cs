@@ -20,11 +20,13 @@ public class CharacterTests
     public void J2FeedingByDragRaisesStatsMovesBarsAndUsesUpTheFood()
     {
         var host = CatScreen(energy: 3);
+        host.Find<UiBar>("CatEnergyBar").FillSpeed = 5;
         var shown = host.Run("drag Apple(Clone) 360 640", "frames 30", "show");
         var stats = CharStats.GetForChar(RatingGameType.Cat);
         Assert.Equal(4, stats.Energy);
         Assert.Equal(10, stats.Expirience);
         Assert.Equal(0.05f, host.Find<Image>("CatExpBarFill").fillAmount, 2);
+        Assert.Equal(4f / 6, host.Find<Image>("CatEnergyBarFill").fillAmount, 3);
         Assert.Contains("AppleCount: 1", shown);
         Assert.Contains("animator CatChar: onFeed", shown);
         shown = host.Run("drag Apple(Clone) 360 640", "drag Fish(Clone) 360 640", "drag Milk(Clone) 360 640", "frames 1", "show");

@@ -25,9 +25,12 @@ public class ComicGalleryTests
         Assert.Equal(1.1f, star.localScale.x, 3);
         host.Run(Enumerable.Repeat("click ScaleDown", 12).ToArray());
         Assert.Equal(0.15f, star.localScale.x, 3);
-        host.Run("click Apply", "click AddHeart", "drag Heart(Clone) 100 100", "tap Star(Clone)");
+        host.Run("click Apply", "click AddHeart", "frames 1");
         var heart = Host.GameObject("Heart(Clone)");
+        var depth = heart.transform.position.z;
+        host.Run("drag Heart(Clone) 100 100", "tap Star(Clone)");
         Assert.Equal(Camera.main.ScreenToWorldPoint(new Vector3(100, 100)).x, heart.transform.position.x, 3);
+        Assert.Equal(depth, heart.transform.position.z, 3);
         Assert.True(star.GetComponent<SpriteRenderer>().sortingOrder > heart.GetComponent<SpriteRenderer>().sortingOrder);
         Assert.Equal("StickerPointer(Clone)", star.GetChild(0).name);
         host.Run("click RotateCW", "click Flip");

@@ -34,6 +34,12 @@ public class MainScreenTests
         Assert.Contains("RatingUpdateText: Все призы получены!", shown);
         Assert.True(Host.Active("RatingNoExp") && !Host.Active("RatingPersonal"));
         Assert.Empty(Object.FindObjectsOfType<CharRatingBar>());
+        PlayerPrefs.SetInt("Cat_RATING_SCORE", -1);
+        host.Run("click RatingClose", "click CatRating");
+        Assert.True(Host.Active("RatingNoConnection"));
+        PersistenceManager.SaveRating(RatingGameType.Cat, 42);
+        host.Run("click RatingClose", "click CatRating");
+        Assert.False(Host.Active("RatingNoConnection"));
     }
 
     [Fact]
@@ -119,5 +125,6 @@ public class MainScreenTests
         Assert.Contains("Connection refused", output);
         Assert.DoesNotContain("Exception", output);
         Assert.Equal(-1, manager.GetRatingUpdateTime());
+        Assert.NotEmpty(PlayerPrefs.GetString("DEVICE_ID_KEY"));
     }
 }

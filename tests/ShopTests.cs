@@ -40,6 +40,9 @@ public class ShopTests
         Assert.Equal(3, Units(true));
         Assert.Equal(0, ShopManager.GetInstance().PremiumMoney);
         Assert.False(Host.Active("QrGroup"));
+        host.Run("click ResultClose", "qr t=20260101T1200&s=200.00&fn=1&i=2&fp=3&n=1", "click ScanQr", "frames 3");
+        Assert.Equal(3, Units(true));
+        Assert.Equal(200, ShopManager.GetInstance().PremiumMoney);
     }
 
     [Fact]

@@ -39,6 +39,7 @@ namespace CharScreen {
                 return;
             }
             
+            NoConnectionFrame.gameObject.SetActive(false);
             UserTopScore.text = userRating.ToString();
             SetRatingUpdateText(ratingType);
 

@@ -32,6 +32,10 @@ namespace CharScreen {
                 var nextValue = point + FillSpeed * Time.deltaTime;
 
                 ImageToFill.fillAmount = Mathf.Lerp(dx > 0 ? 0 : 1, dx > 0 ? 1 : 0, nextValue);
+                // A step longer than the distance left stops at the target instead of passing it.
+                ImageToFill.fillAmount = dx > 0
+                    ? Math.Min(ImageToFill.fillAmount, _targetFillFactor)
+                    : Math.Max(ImageToFill.fillAmount, _targetFillFactor);
             } else {
                 ImageToFill.fillAmount = _targetFillFactor;
             }

@@ -28,8 +28,9 @@ namespace Comic {
             }
 
             transform.position = Camera.main.ScreenToWorldPoint(eventData.position);
-            // Adds the saved depth to the converted point so the sticker stays at its original z.
-            transform.position += Vector3.forward * _positionZ;
+            // Moves the converted point, which lies at the camera's depth, back to the saved depth
+            // so the sticker stays at its original z.
+            transform.position += Vector3.forward * (_positionZ - transform.position.z);
         }
 
         public void OnEndDrag(PointerEventData eventData) {

@@ -27,12 +27,18 @@ namespace Common {
         private IEnumerator Pause() {
             // Realtime wait, so the delay passes even while time scale is zero.
             yield return new WaitForSecondsRealtime(1);
-            GameEventManager.Pause(gameObject);
+            // A pauser destroyed during the wait no longer pauses the game.
+            if (this != null) {
+                GameEventManager.Pause(gameObject);
+            }
         }
 
         private IEnumerator Resume() {
             yield return new WaitForSecondsRealtime(1);
-            ResumeNow();
+            // A destroyed pauser has already resumed in OnDestroy.
+            if (this != null) {
+                ResumeNow();
+            }
         }
 
         private void ResumeNow() {

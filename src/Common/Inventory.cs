@@ -24,9 +24,8 @@ namespace Common
         // Use this for initialization
         void Start()
         {
-            // Distinct compares Item references, not Ids, so two different assets sharing an Id
-            // pass this check.
-            if (ItemTypes.Distinct().Count() != ItemTypes.Length)
+            // Two item types sharing an Id are refused.
+            if (ItemTypes.Select(item => item.Id).Distinct().Count() != ItemTypes.Length)
             {
                 throw new ArgumentException("Some item types have equal id!");
             }

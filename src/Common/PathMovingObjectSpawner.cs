@@ -44,8 +44,11 @@ namespace Common
             Gizmos.color = Color.yellow;
             Gizmos.DrawLine(transform.position + new Vector3(-SleepDistanceX, -SleepDistanceY, 0), transform.position + new Vector3(SleepDistanceX, -SleepDistanceY, 0));
             Gizmos.color = Color.blue;
-            // Throws in the editor when Target is unset.
-            Gizmos.DrawLine(transform.position, Target.transform.position);
+            // The line to the target is drawn once a Target is set.
+            if (Target != null)
+            {
+                Gizmos.DrawLine(transform.position, Target.transform.position);
+            }
         }
     }
 }

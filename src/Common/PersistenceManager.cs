@@ -147,9 +147,15 @@ namespace Common
             BinaryFormatter bf = new BinaryFormatter(); 
             // Only the listed save types may be deserialized; anything else throws.
             bf.Binder = new SaveDataBinder();
-            T data = (T)bf.Deserialize(file);
-
-            file.Close();
+            T data;
+            try
+            {
+                data = (T)bf.Deserialize(file);
+            }
+            finally
+            {
+                file.Close();
+            }
 
             return data;
         }

@@ -11,9 +11,9 @@ namespace Common
 		protected void Awake() {
 			if (!GetInstance().Equals(this))
 			{
-				// Destroy takes effect later, so DontDestroyOnLoad still runs on the duplicate's
-				// object.
+				// The duplicate's object is not kept across scene loads.
 				Destroy(this);
+				return;
 			}
 			DontDestroyOnLoad(gameObject);
 		}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
@@ -187,9 +188,8 @@ namespace Common
                 var info = new QrInfo();
 
                 var dateString = Regex.Match(msg, @"(?<=(t=))[0-9]*T[0-9]*").Value;
-                // Parsed with the current culture, but the pattern only captures digits, so a
-                // decimal part after the digits is dropped.
-                info.sum = float.Parse(Regex.Match(msg, @"(?<=(&s=))[0-9]*").Value);
+                // The sum keeps its decimal part, which receipts write with a point.
+                info.sum = float.Parse(Regex.Match(msg, @"(?<=(&s=))[0-9]*\.?[0-9]*").Value, CultureInfo.InvariantCulture);
                 info.fn = long.Parse(Regex.Match(msg, @"(?<=(&fn=))[0-9]*").Value);
                 info.i= long.Parse(Regex.Match(msg, @"(?<=(&i=))[0-9]*").Value);
                 info.fp = long.Parse(Regex.Match(msg, @"(?<=(&fp=))[0-9]*").Value);
@@ -339,7 +339,7 @@ namespace Common
             // PlayerPrefs.GetString returns an empty string, not null, when the key is absent.
             string key = PlayerPrefs.GetString(DEVICE_ID_KEY);
 
-            if (key == null)
+            if (string.IsNullOrEmpty(key))
             {
                 key = Guid.NewGuid().ToString();
                 PlayerPrefs.SetString(DEVICE_ID_KEY, key);
@@ -412,6 +412,12 @@ namespace Common
             catch (Exception e)
             {
                 Debug.LogError(e);
+                // An answer that gives no user info ends the sign-in, as a failed request does, so
+                // the coroutines that wait on it stop waiting.
+                if (_userInfo == null)
+                {
+                    _instance = null;
+                }
             }
         }
 

@@ -105,7 +105,8 @@ namespace Common
                 }
             }
 
-            return true;
+            // The server's extra parts, if any, must be zeros: 1.2 against 1.2.1 gives false.
+            return versions.Skip(currentVersions.Count).All(v => v == 0);
         }
 
         public void OpenMarket()

@@ -18,8 +18,9 @@ namespace OctopusGame
 		public void AddBubble(Bubble bubble)
 		{
 			var bubbleGraphicHolder = bubble.GetComponentInChildren<BubbleGraphicHolder>();
-			// Duplicates are ignored, so a bubble reached twice is animated once.
-			if (_destructionQueue.Contains(bubbleGraphicHolder))
+			// Duplicates are ignored, so a bubble reached twice is animated once. A bubble added
+			// before has no holder left in it.
+			if (bubbleGraphicHolder == null || _destructionQueue.Contains(bubbleGraphicHolder))
 			{
 				return;
 			}

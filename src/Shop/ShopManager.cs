@@ -46,9 +46,10 @@ namespace Shop
                 result.Add(item);
                 AbstarctEnablingSigleton<Inventory>.GetInstance().CreateItem(item.Id);
             }
-            // Only the spent currency is reset.
+            // Only the spent currency is reset; a premium balance below the lowest tier buys
+            // nothing and is kept.
             Money = isPremium ? Money : 0;
-            PremiumMoney = isPremium ? 0 : PremiumMoney;
+            PremiumMoney = isPremium && premiumDevider > 0 ? 0 : PremiumMoney;
             callback(result);
         }
 
@@ -115,7 +116,7 @@ namespace Shop
                 return DateTime.Now;
             }
             var lasttime = DateTime.FromBinary(time);
-            if (DateTime.Now.Subtract(lasttime).Seconds < 0)
+            if (DateTime.Now.Subtract(lasttime).TotalSeconds < 0)
             {
                 return DateTime.Now;
             }
