@@ -17,7 +17,7 @@ public class CharacterTests
     }
 
     [Fact]
-    public void J2FeedingByDragRaisesStatsMovesBarsAndUsesUpTheFood()
+    public void FeedingByDragRaisesStatsMovesBarsAndUsesUpTheFood()
     {
         var host = CatScreen(energy: 3);
         host.Find<UiBar>("CatEnergyBar").FillSpeed = 5;
@@ -36,7 +36,7 @@ public class CharacterTests
     }
 
     [Fact]
-    public void J2FoodDroppedBesideTheCharacterIsNotEaten()
+    public void FoodDroppedBesideTheCharacterIsNotEaten()
     {
         var host = CatScreen(energy: 3);
         host.Run("drag Apple(Clone) 40 40", "frames 1");
@@ -46,7 +46,7 @@ public class CharacterTests
     }
 
     [Fact]
-    public void J2AtFullStatsTheFullMessageShowsAndTheItemStays()
+    public void AtFullStatsTheFullMessageShowsAndTheItemStays()
     {
         var host = CatScreen(exp: 200);
         var shown = host.Run("drag Fish(Clone) 360 640", "frames 1", "show");
@@ -55,7 +55,7 @@ public class CharacterTests
     }
 
     [Fact]
-    public void J2PremiumFoodShowsTheFavouriteMessageAndATapAnimates()
+    public void PremiumFoodShowsTheFavouriteMessageAndATapAnimates()
     {
         var host = CatScreen(energy: 1);
         Inventory.GetInstance().CreateItem(10);
@@ -65,7 +65,7 @@ public class CharacterTests
     }
 
     [Fact]
-    public void J12CharacterAnimationsPlayTheSleepTapAndEatSounds()
+    public void CharacterAnimationsPlayTheSleepTapAndEatSounds()
     {
         var host = CatScreen(energy: 0);
         Assert.Contains("audio CatChar: CatSleep", host.Run("frames 2", "show"));
@@ -75,7 +75,7 @@ public class CharacterTests
     }
 
     [Fact]
-    public void J3ProgressInventoryRatingsAndSettingsSurviveARestart()
+    public void ProgressInventoryRatingsAndSettingsSurviveARestart()
     {
         var host = new Host();
         PersistenceManager.SaveRating(RatingGameType.Duck, 17);
@@ -91,7 +91,7 @@ public class CharacterTests
     }
 
     [Fact]
-    public void J4PlayWithoutEnergyShowsTheHungryPanel()
+    public void PlayWithoutEnergyShowsTheHungryPanel()
     {
         var host = CatScreen(energy: 0);
         var shown = host.Run("click CatPlay", "frames 1", "show");
@@ -101,7 +101,7 @@ public class CharacterTests
     }
 
     [Fact]
-    public void J4PlayStartsTrainingAndSpendsEnergy()
+    public void PlayStartsTrainingAndSpendsEnergy()
     {
         var host = CatScreen(energy: 2);
         var shown = host.Run("click CatPlay", "frames 1", "show");
@@ -111,7 +111,7 @@ public class CharacterTests
     }
 
     [Fact]
-    public void J4FullExperienceOpensTheHeroPopUpOnceAndTheLevelPanelOffersSuper()
+    public void FullExperienceOpensTheHeroPopUpOnceAndTheLevelPanelOffersSuper()
     {
         var host = CatScreen(exp: 190);
         host.Run("drag Apple(Clone) 360 640", "frames 1");

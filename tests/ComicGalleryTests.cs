@@ -10,7 +10,7 @@ using Xunit;
 public class ComicGalleryTests
 {
     [Fact]
-    public void J13ComicPhotoStickersSaveShareAndClose()
+    public void ComicPhotoStickersSaveShareAndClose()
     {
         var host = new Host();
         host.Run("frames 1", "click ComicBack", "frames 1");
@@ -49,7 +49,7 @@ public class ComicGalleryTests
     }
 
     [Fact]
-    public void J13DeniedGalleryPermissionShowsTheErrorScreen()
+    public void DeniedGalleryPermissionShowsTheErrorScreen()
     {
         var host = new Host();
         NativeGallery.permission = NativeGallery.Permission.Denied;
@@ -64,7 +64,7 @@ public class ComicGalleryTests
     }
 
     [Fact]
-    public void J14GalleryMovesWithinItsEndsAndRejectsAWrongIndex()
+    public void GalleryMovesWithinItsEndsAndRejectsAWrongIndex()
     {
         var host = new Host();
         host.Run("frames 1", "click GalleryButton", "frames 1");

@@ -9,7 +9,7 @@ using Xunit;
 public class MainScreenTests
 {
     [Fact]
-    public void J1ScreensOpenFromTheirButtonsAndTheErrorScreenReturns()
+    public void ScreensOpenFromTheirButtonsAndTheErrorScreenReturns()
     {
         var host = new Host();
         host.Run("frames 1");
@@ -25,7 +25,7 @@ public class MainScreenTests
     }
 
     [Fact]
-    public void J7RatingWindowShowsLocalBestExperienceFrameAndNoTopList()
+    public void RatingWindowShowsLocalBestExperienceFrameAndNoTopList()
     {
         var host = new Host();
         PersistenceManager.SaveRating(RatingGameType.Cat, 42);
@@ -43,7 +43,7 @@ public class MainScreenTests
     }
 
     [Fact]
-    public void J8WinnerButtonStaysHiddenWithoutCodes()
+    public void WinnerButtonStaysHiddenWithoutCodes()
     {
         var host = new Host();
         host.Run("frames 1");
@@ -52,7 +52,7 @@ public class MainScreenTests
     }
 
     [Fact]
-    public void J9TypedNameIsKeptAcrossARestartAndAnEmptyOneIgnored()
+    public void TypedNameIsKeptAcrossARestartAndAnEmptyOneIgnored()
     {
         var host = new Host();
         host.Run("frames 1", "click NameButton", "type NameInput Masha", "click NameOk");
@@ -64,7 +64,7 @@ public class MainScreenTests
     }
 
     [Fact]
-    public void J10PopUpShowsOncePausesAfterItsDelayAndResumesWhenClosed()
+    public void PopUpShowsOncePausesAfterItsDelayAndResumesWhenClosed()
     {
         var host = new Host();
         Assert.Contains("HelloText", host.Run("frames 10", "show"));
@@ -78,7 +78,7 @@ public class MainScreenTests
     }
 
     [Fact]
-    public void J11RateAppAppearsOnceAfterTheThresholdAndLinksOpen()
+    public void RateAppAppearsOnceAfterTheThresholdAndLinksOpen()
     {
         var host = new Host();
         host.Run("frames 1");
@@ -95,7 +95,7 @@ public class MainScreenTests
     }
 
     [Fact]
-    public void J12VolumeIsSavedAndAppliedToMusicAndCharacterSounds()
+    public void VolumeIsSavedAndAppliedToMusicAndCharacterSounds()
     {
         var host = new Host();
         Assert.Contains("audio Music: MainTheme volume 0.4", host.Run("frames 1", "type VolumeSlider 0.4", "frames 1", "show"));
@@ -106,7 +106,7 @@ public class MainScreenTests
     }
 
     [Fact]
-    public void J23ServerSwitchStaysOffAndTheSignInFailsCleanly()
+    public void ServerSwitchStaysOffAndTheSignInFailsCleanly()
     {
         var host = new Host();
         host.Run("frames 1");

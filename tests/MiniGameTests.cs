@@ -30,7 +30,7 @@ public class MiniGameTests
             Object.FindObjectsOfType<AbstractSequenceGenerator>()[0].SeqPoolBrackets[0].SeqPool.Where(p => p.name == prefab).ToArray();
 
     [Fact]
-    public void J15CatJumpsBetweenWallsClimbsAndDiesOnSpikes()
+    public void CatJumpsBetweenWallsClimbsAndDiesOnSpikes()
     {
         var host = new Host("CatScene");
         host.Run("frames 5", "key d", "frames 1", "release d");
@@ -46,7 +46,7 @@ public class MiniGameTests
     }
 
     [Fact]
-    public void J16DuckBouncesByTheMultiplierPassesUpThroughBlocksAndBreaksThem()
+    public void DuckBouncesByTheMultiplierPassesUpThroughBlocksAndBreaksThem()
     {
         var host = new Host("DuckScene");
         var duck = Host.GameObject("Duck").GetComponent<Rigidbody2D>();
@@ -62,7 +62,7 @@ public class MiniGameTests
     }
 
     [Fact]
-    public void J17HypoChargesJumpsFromTheGroundOnlyAndStopsAtARock()
+    public void HypoChargesJumpsFromTheGroundOnlyAndStopsAtARock()
     {
         var host = new Host("HypoScene");
         var hypo = Host.GameObject("Hypo").GetComponent<Rigidbody2D>();
@@ -83,7 +83,7 @@ public class MiniGameTests
     }
 
     [Fact]
-    public void J18RunnerFliesSpeedsAndMeetsWalkers()
+    public void RunnerFliesSpeedsAndMeetsWalkers()
     {
         var host = new Host("RunnerScene");
         Pool("Walkers");
@@ -105,7 +105,7 @@ public class MiniGameTests
     }
 
     [Fact]
-    public void J18RunnerThatKeepsToTheGroundIsCaughtByTheChasingDeath()
+    public void RunnerThatKeepsToTheGroundIsCaughtByTheChasingDeath()
     {
         var host = new Host("RunnerScene");
         Assert.True(Until(host, () => Host.Active("GameOver"), 400));
@@ -113,7 +113,7 @@ public class MiniGameTests
     }
 
     [Fact]
-    public void J21GameOverRewardsRestartsAndReturns()
+    public void GameOverRewardsRestartsAndReturns()
     {
         var host = new Host();
         host.Run("frames 1", "click CatButton", "click CatPlay", "frames 1");
@@ -134,7 +134,7 @@ public class MiniGameTests
     }
 
     [Fact]
-    public void J21SuperGameKeepsTheRecordOnTheHeroicPanelAndNoEnergyBlocksRestart()
+    public void SuperGameKeepsTheRecordOnTheHeroicPanelAndNoEnergyBlocksRestart()
     {
         var host = new Host();
         var stats = CharStats.GetForChar(RatingGameType.Cat);

@@ -11,7 +11,7 @@ public class ShopTests
         Inventory.GetInstance().GetItemInstaces().Where(i => i.IsPremium == premium).Sum(i => i.GetQuantity());
 
     [Fact]
-    public void J5CoinsRefillAfterTheIntervalAndCollectingGivesFreeFood()
+    public void CoinsRefillAfterTheIntervalAndCollectingGivesFreeFood()
     {
         var host = new Host();
         host.Find<ShopManager>("Managers").MoneyAddIntervalSeconds = 1;
@@ -31,7 +31,7 @@ public class ShopTests
     }
 
     [Fact]
-    public void J6ValidReceiptGivesPremiumFood()
+    public void ValidReceiptGivesPremiumFood()
     {
         var host = new Host();
         var shown = host.Run("frames 1", "click ShopButton", "qr t=20260101T1200&s=420.00&fn=1&i=2&fp=3&n=1",
@@ -46,7 +46,7 @@ public class ShopTests
     }
 
     [Fact]
-    public void J6InvalidReceiptOrRefusedCameraShowsTheErrorScreen()
+    public void InvalidReceiptOrRefusedCameraShowsTheErrorScreen()
     {
         var host = new Host();
         var shown = host.Run("frames 1", "click ShopButton", "qr t=2026&s=1", "click ScanQr", "frames 3", "show");

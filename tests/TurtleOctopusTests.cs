@@ -13,7 +13,7 @@ public class TurtleOctopusTests
     private static Rigidbody2D Hanging() => Object.FindObjectsOfType<Joint2D>()[0].connectedBody;
 
     [Fact]
-    public void J19DroppedBlocksStackRaiseTheCraneAndAMissEndsTheGame()
+    public void DroppedBlocksStackRaiseTheCraneAndAMissEndsTheGame()
     {
         var host = new Host("TurtleScene");
         var crane = Host.GameObject("Crane").transform;
@@ -67,7 +67,7 @@ public class TurtleOctopusTests
     }
 
     [Fact]
-    public void J20AimingShootingAndFillingTheBottomRowEndTheGame()
+    public void AimingShootingAndFillingTheBottomRowEndTheGame()
     {
         var host = new Host("OctopusScene");
         host.Run("frames 2", "mouse 0 10", "frames 2");
